@@ -941,7 +941,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
             string printerSummary = "";
             int lang = Convert.ToInt32(Session["LangID"]);
             int count = 0;
-            bool duplicate = true;
+            bool duplicate = false;
 
             shopId = Request.Form["hdRowID"].ToString();
             delayMinutes = Request.Form["txtDelay"].ToString();
@@ -1006,6 +1006,19 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 count = 0;
 
                 String[] strlist = splitSqlNumbers(ListShopID[i], '_');
+                string[] rowStep = { ListStep1[i], ListStep2[i], ListStep3[i], ListStep4[i] };
+                string[] rowKDS = { ListKDS1[i], ListKDS2[i], ListKDS3[i], ListKDS4[i] };
+
+                for (int j = 0; j < rowKDS.Length; j++)
+                {
+                    for (int k = j + 1; k < rowKDS.Length; k++)
+                    {
+                        if ((rowKDS[j] != "0") && (rowStep[j] == rowStep[k]) && (rowKDS[j] == rowKDS[k]))
+                        {
+                            duplicate = true;
+                        }
+                    }
+                }
 
                 if (ListDelay[i] != "")
                 {

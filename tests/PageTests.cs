@@ -54,9 +54,10 @@ public class PageTests
         return fields;
     }
 
-    // The report of shop 1's products 1000 and 1001.
+    // The report of shop 1's products 1000 and 1001, with no KDS setting saved.
     private static Browser Report()
     {
+        Execute("DELETE FROM kds_productsetting");
         return new Browser().Get().Post(Fields("ddListShop", "1", "chkListProduct$0", "1000", "chkListProduct$1", "1001", "btnReport", "x"));
     }
 
@@ -180,11 +181,45 @@ public class PageTests
     [Fact]
     public void SavingANonNumericTimeShowsTheErrorAndWritesNothing()
     {
-        Execute("DELETE FROM kds_productsetting");
         Browser browser = Report();
         browser.Post(Save(browser, "abc", new[] { "1", "2", "1", "1" }, new[] { "5", "6", "0", "0" }));
 
         Assert.StartsWith("Input string was not in a correct format.", browser.Error());
         Assert.Empty(Settings());
+    }
+
+    [Fact]
+    public void SavingWritesEachStepWithAKDSAndTheSummaryAndTheReportShowsThem()
+    {
+        Browser browser = Report();
+        browser.Post(Save(browser, "5", new[] { "1", "2", "1", "1" }, new[] { "5", "6", "0", "0" }));
+
+        Assert.Equal("alert('แก้ไขข้อมูลสำเร็จ');window.location.href='settingKDSSpecial.aspx?page=1'", browser.Alert());
+        Assert.Equal(new[] { "1 1000 1 5 1 5.00 10.00 15.00", "1 1000 2 6 2 0.00 10.00 15.00", "1 1000 100 6 1 0.00 10.00 15.00",
+            "1 1001 1 5 -1 0.00 3.00 0.00", "1 1001 99 0 -1 0.00 3.00 0.00" }, Settings());
+
+        browser.Get("?page=1");
+
+        Assert.Equal(new[] { "1_1000", "1_1001" }, browser.Rows());
+        Assert.Contains("name='txtDelay' style='width:60px;' value='5.00'", browser.Html);
+        Assert.Equal(new[] { "1", "+2", "3", "4" }, browser.Selects("step_2")[0]);
+        Assert.Equal(new[] { "0", "5", "+6" }, browser.Selects("kds_2")[0]);
+        Assert.Equal(new[] { "-1", "1", "+2" }, browser.Selects("printer_2")[0]);
+        Assert.Equal(new[] { "0", "5", "+6" }, browser.Selects("kds_summary")[0]);
+        Assert.Equal(new[] { "0", "5", "6" }, browser.Selects("kds_summary")[1]);
+    }
+
+    // Two of a product's steps with a KDS may not share both their Step and their KDS.
+    [Theory]
+    [InlineData("1", "5", false)]
+    [InlineData("1", "6", true)]
+    [InlineData("2", "5", true)]
+    public void SavingRefusesARepeatedStepAndKDS(string step2, string kds2, bool saved)
+    {
+        Browser browser = Report();
+        browser.Post(Save(browser, "5", new[] { "1", step2, "1", "1" }, new[] { "5", kds2, "0", "0" }));
+
+        Assert.Equal(saved ? "alert('แก้ไขข้อมูลสำเร็จ');window.location.href='settingKDSSpecial.aspx?page=1'" : "alert('Duplicate Step and KDS!!!.');", browser.Alert());
+        Assert.Equal(saved ? 5 : 0, Settings().Length);
     }
 }

@@ -50,7 +50,7 @@ public class Browser
 
     public string Alert()
     {
-        return Regex.Match(Html, "alert\\('([^']*)'\\);(window.location.href='([^']*)')?").Groups[0].Value;
+        return Regex.Match(Html, "alert\\('[^']*'\\);(window.location.href='[^']*')?").Value;
     }
 
     public string Error()

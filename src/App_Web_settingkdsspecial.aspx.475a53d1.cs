@@ -191,6 +191,8 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                     }
                     else
                     {
+                        dtRsProductLevel = getProductLevelData(shopId);
+
                         if (lang == 2)
                         {
                             shopName = "ทุกร้านค้า";
@@ -577,6 +579,8 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         }
         else
         {
+            dtRsProductLevel = getProductLevelData(shopId);
+
             if (lang == 2)
             {
                 shopName = "ทุกร้านค้า";

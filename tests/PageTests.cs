@@ -54,11 +54,12 @@ public class PageTests
         return fields;
     }
 
-    // The report of shop 1's products 1000 and 1001, with no KDS setting saved.
-    private static Browser Report()
+    // The report of a shop's products 1000 and 1001, with no KDS setting saved.
+    private static Browser Report(string shop = "1")
     {
         Execute("DELETE FROM kds_productsetting");
-        return new Browser().Get().Post(Fields("ddListShop", "1", "chkListProduct$0", "1000", "chkListProduct$1", "1001", "btnReport", "x"));
+        return new Browser().Get().Post(Fields("__EVENTTARGET", "ddListShop", "ddListShop", shop))
+            .Post(Fields("ddListShop", shop, "chkListProduct$0", "1000", "chkListProduct$1", "1001", "btnReport", "x"));
     }
 
     private static Dictionary<string, string> Save(Browser browser, string delay, string[] steps, string[] kds)
@@ -79,7 +80,7 @@ public class PageTests
     {
         Browser browser = new Browser().Get();
 
-        Assert.Equal(new[] { "1", "2" }, browser.Selects("ddListShop")[0]);
+        Assert.Equal(new[] { "-1", "1", "2" }, browser.Selects("ddListShop")[0]);
         Assert.Equal(new[] { "10", "11", "20" }, browser.Items("chkListGroup"));
         Assert.Equal(new[] { "100", "101", "110", "200" }, browser.Items("chkListCategory"));
         Assert.Equal(164, browser.Items("chkListProduct").Length);
@@ -99,7 +100,7 @@ public class PageTests
     [Fact]
     public void CheckingGroupsListsTheirDeptsAndProducts()
     {
-        Browser browser = new Browser().Get().Post(Fields("__EVENTTARGET", "chkListGroup$1", "ddListShop", "1", "chkListGroup$1", "11"));
+        Browser browser = new Browser().Get().Post(Fields("__EVENTTARGET", "chkListGroup$1", "ddListShop", "-1", "chkListGroup$1", "11"));
 
         Assert.Equal(new[] { "10", "+11", "20" }, browser.Items("chkListGroup"));
         Assert.Equal(new[] { "110" }, browser.Items("chkListCategory"));
@@ -109,7 +110,7 @@ public class PageTests
     [Fact]
     public void CheckingDeptsListsTheirProducts()
     {
-        Browser browser = new Browser().Get().Post(Fields("__EVENTTARGET", "chkListCategory$0", "ddListShop", "1", "chkListCategory$0", "100"));
+        Browser browser = new Browser().Get().Post(Fields("__EVENTTARGET", "chkListCategory$0", "ddListShop", "-1", "chkListCategory$0", "100"));
 
         Assert.Equal(new[] { "+100", "101", "110", "200" }, browser.Items("chkListCategory"));
         Assert.Equal(new[] { "1000", "1001" }, browser.Items("chkListProduct"));
@@ -126,9 +127,9 @@ public class PageTests
         Browser browser = new Browser().Get();
         if (checkField != "")
         {
-            browser.Post(Fields("__EVENTTARGET", checkField, "ddListShop", "1", checkField, checkValue));
+            browser.Post(Fields("__EVENTTARGET", checkField, "ddListShop", "-1", checkField, checkValue));
         }
-        Dictionary<string, string> fields = Fields("__EVENTTARGET", eventTarget, "ddListShop", "1");
+        Dictionary<string, string> fields = Fields("__EVENTTARGET", eventTarget, "ddListShop", "-1");
         string[] items = checkedList == "" ? new string[0] : browser.Items(checkedList);
         for (int i = 0; i < items.Length; i++)
         {
@@ -141,22 +142,26 @@ public class PageTests
         Assert.All(browser.Items(checkedList == "" ? "chkListGroup" : checkedList), item => Assert.Equal(checkedList != "", item.StartsWith("+")));
     }
 
-    [Fact]
-    public void ReportShowsTheChosenProductsWithKDSAndPrinters()
+    // All Shop reports the products under each shop.
+    [Theory]
+    [InlineData("1", "1_1000,1_1001")]
+    [InlineData("-1", "1_1000,1_1001,2_1000,2_1001,3_1000,3_1001")]
+    public void ReportShowsTheChosenProductsWithKDSAndPrinters(string shop, string rows)
     {
-        Browser browser = Report();
+        Browser browser = Report(shop);
 
-        Assert.Equal(new[] { "1_1000", "1_1001" }, browser.Rows());
+        Assert.Equal(rows.Split(','), browser.Rows());
         Assert.Contains("Shop : S1 ร้านทดสอบ", browser.Html);
         Assert.Equal(new[] { "0", "5", "6" }, browser.Selects("kds_1")[0]);
         Assert.Equal(new[] { "-1", "1", "2" }, browser.Selects("printer_summary")[1]);
         Assert.Contains("name=\"btnSave1\"", browser.Html);
+        Assert.Equal(rows.Split(','), browser.Get("?page=1").Rows());
     }
 
     [Fact]
     public void ReportWithNoProductChosenAlerts()
     {
-        Browser browser = new Browser().Get().Post(Fields("ddListShop", "1", "btnReport", "x"));
+        Browser browser = new Browser().Get().Post(Fields("ddListShop", "-1", "btnReport", "x"));
 
         Assert.Equal("alert('ไม่มีการเลือกข้อมูลสินค้า');", browser.Alert());
         Assert.Empty(browser.Rows());
@@ -222,4 +227,5 @@ public class PageTests
         Assert.Equal(saved ? "alert('แก้ไขข้อมูลสำเร็จ');window.location.href='settingKDSSpecial.aspx?page=1'" : "alert('Duplicate Step and KDS!!!.');", browser.Alert());
         Assert.Equal(saved ? 5 : 0, Settings().Length);
     }
+
 }

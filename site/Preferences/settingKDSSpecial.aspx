@@ -23,7 +23,9 @@
         <h2><asp:Label ID="Label1" runat="server" /></h2>
         <p>
             <asp:Label ID="Label3" runat="server" />
-            <asp:DropDownList ID="ddListShop" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddListShop_SelectedIndexChanged" />
+            <asp:DropDownList ID="ddListShop" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddListShop_SelectedIndexChanged" AppendDataBoundItems="true">
+                <asp:ListItem Value="-1" Text="All Shop" />
+            </asp:DropDownList>
         </p>
         <table>
             <tr valign="top">

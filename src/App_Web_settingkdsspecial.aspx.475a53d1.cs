@@ -1000,10 +1000,10 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 {
                     listProduct += ",";
                 }
-                listProduct += strlist[1];
+                listProduct += "(" + strlist[0] + "," + strlist[1] + ")";
             }
 
-            sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + shopId + " AND ProductID IN(" + listProduct + ");");
+            sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND (ProductLevelID,ProductID) IN(" + listProduct + ");");
 
             for (int i = 0; i < ListShopID.Length; i++)
             {

@@ -237,7 +237,8 @@ public class PageTests
         {
             string[] rows = browser.Get("?page=1").Rows();
             string ones = string.Join(",", rows.Select(row => "1"));
-            Dictionary<string, string> fields = Fields("ddListShop", "-1", "btnSave1", "Save", "hdRowID", string.Join(",", rows), "kds_2", ones.Replace("1", "0"), "kds_3", ones.Replace("1", "0"), "kds_4", ones.Replace("1", "0"));
+            string zeros = ones.Replace("1", "0");
+            Dictionary<string, string> fields = Fields("ddListShop", "-1", "btnSave1", "Save", "hdRowID", string.Join(",", rows), "kds_2", zeros, "kds_3", zeros, "kds_4", zeros);
             foreach (string name in "txtDelay txtWarning txtCritical step_1 step_2 step_3 step_4 kds_1 kds_summary printer_1 printer_2 printer_3 printer_4 printer_summary".Split(' '))
             {
                 fields[name] = ones;

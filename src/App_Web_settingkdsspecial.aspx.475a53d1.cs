@@ -1174,22 +1174,22 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         string warningTime = "";
         string criticalTime = "";
         string bgColor = "";
-        int tableWidth = 150;
-        int totalItem = 0;
+        int pageSize = 150;
+        int totalPage = 0;
         int firstPage = 0;
         int lastPage = 0;
-        int start = (page * tableWidth) - tableWidth;
-        int end = (page * tableWidth);
+        int start = (page * pageSize) - pageSize;
+        int end = (page * pageSize);
         int countRow = 0;
         DataRow[] dataRow = null;
 
         property.getProperty(db, conn);
 
-        totalItem = rsProduct.Rows.Count / tableWidth;
+        totalPage = rsProduct.Rows.Count / pageSize;
 
-        if (rsProduct.Rows.Count % tableWidth != 0)
+        if (rsProduct.Rows.Count % pageSize != 0)
         {
-            totalItem++;
+            totalPage++;
         }
 
         if (lang == 2)
@@ -1437,7 +1437,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 }
             }
 
-            if (rsProduct.Rows.Count > tableWidth)
+            if (rsProduct.Rows.Count > pageSize)
             {
                 if (((page % 5) != 0))
                 {
@@ -1451,7 +1451,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 }
 
                 result.Append("<tr><td align='right' colspan='11'>");
-                for (int i = 1; i <= totalItem; i++)
+                for (int i = 1; i <= totalPage; i++)
                 {
                     if ((i > 5) && (i == firstPage))
                     {
@@ -1471,13 +1471,13 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                         }
                     }
 
-                    if ((i == lastPage) && (i != totalItem))
+                    if ((i == lastPage) && (i != totalPage))
                     {
                         result.Append("<a href='settingKDSSpecial.aspx?page=" + (lastPage + 1) + "' onClick='submitForm();'> ...</a>");
-                        result.Append("<a href='settingKDSSpecial.aspx?page=" + totalItem + "' onClick='submitForm();'> last</a>");
+                        result.Append("<a href='settingKDSSpecial.aspx?page=" + totalPage + "' onClick='submitForm();'> last</a>");
                     }
 
-                    if ((i != totalItem))
+                    if ((i != totalPage))
                     {
                         result.Append(" ");
                     }

@@ -1169,7 +1169,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         string optionStep = "";
         string optionKDS = "";
         string optionPrinter = "";
-        string resId = "";
+        string selected = "";
         string delayTime = "";
         string warningTime = "";
         string criticalTime = "";
@@ -1318,12 +1318,12 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                                     result.Append("<select name='step_" + (k + 1) + "' style='width:120px;'>");
                                     for (int l = 1; l <= 4; l++)
                                     {
-                                        resId = "";
+                                        selected = "";
                                         if (dataRow[k]["KDSStep"].ToString() == l.ToString())
                                         {
-                                            resId = "selected";
+                                            selected = "selected";
                                         }
-                                        result.Append("<option value='" + l + "' " + resId + ">Step " + l + "</option>");
+                                        result.Append("<option value='" + l + "' " + selected + ">Step " + l + "</option>");
                                     }
                                     result.Append("</select><br />");
 
@@ -1331,24 +1331,24 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                                     result.Append("<option value='0'>No KDS</option>");
                                     for (int l = 0; l < rsKDS.Rows.Count; l++)
                                     {
-                                        resId = "";
+                                        selected = "";
                                         if (dataRow[k]["KDSID"].ToString() == rsKDS.Rows[l]["KDSID"].ToString())
                                         {
-                                            resId = "selected";
+                                            selected = "selected";
                                         }
-                                        result.Append("<option value='" + rsKDS.Rows[l]["KDSID"].ToString() + "' " + resId + ">" + rsKDS.Rows[l]["ComputerName"].ToString() + "</option>");
+                                        result.Append("<option value='" + rsKDS.Rows[l]["KDSID"].ToString() + "' " + selected + ">" + rsKDS.Rows[l]["ComputerName"].ToString() + "</option>");
                                     }
                                     result.Append("</select><br />");
 
                                     result.Append("<select name='printer_" + (k + 1) + "' style='width:120px;'>");
                                     for (int l = 0; l < rsPrinter.Rows.Count; l++)
                                     {
-                                        resId = "";
+                                        selected = "";
                                         if (dataRow[k]["PrinterID"].ToString() == rsPrinter.Rows[l]["PrinterID"].ToString())
                                         {
-                                            resId = "selected";
+                                            selected = "selected";
                                         }
-                                        result.Append("<option value='" + rsPrinter.Rows[l]["PrinterID"].ToString() + "' " + resId + ">" + rsPrinter.Rows[l]["PrinterName"].ToString() + "</option>");
+                                        result.Append("<option value='" + rsPrinter.Rows[l]["PrinterID"].ToString() + "' " + selected + ">" + rsPrinter.Rows[l]["PrinterName"].ToString() + "</option>");
                                     }
                                     result.Append("</select><br />");
                                     result.Append("</td>");
@@ -1382,24 +1382,24 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                                     result.Append("<option value='0'>No KDS</option>");
                                     for (int l = 0; l < rsKDS.Rows.Count; l++)
                                     {
-                                        resId = "";
+                                        selected = "";
                                         if (dataRow[k]["KDSID"].ToString() == rsKDS.Rows[l]["KDSID"].ToString())
                                         {
-                                            resId = "selected";
+                                            selected = "selected";
                                         }
-                                        result.Append("<option value='" + rsKDS.Rows[l]["KDSID"].ToString() + "' " + resId + ">" + rsKDS.Rows[l]["ComputerName"].ToString() + "</option>");
+                                        result.Append("<option value='" + rsKDS.Rows[l]["KDSID"].ToString() + "' " + selected + ">" + rsKDS.Rows[l]["ComputerName"].ToString() + "</option>");
                                     }
                                     result.Append("</select><br />");
 
                                     result.Append("<select name='printer_summary' style='width:120px;'>");
                                     for (int l = 0; l < rsPrinter.Rows.Count; l++)
                                     {
-                                        resId = "";
+                                        selected = "";
                                         if (dataRow[k]["PrinterID"].ToString() == rsPrinter.Rows[l]["PrinterID"].ToString())
                                         {
-                                            resId = "selected";
+                                            selected = "selected";
                                         }
-                                        result.Append("<option value='" + rsPrinter.Rows[l]["PrinterID"].ToString() + "' " + resId + ">" + rsPrinter.Rows[l]["PrinterName"].ToString() + "</option>");
+                                        result.Append("<option value='" + rsPrinter.Rows[l]["PrinterID"].ToString() + "' " + selected + ">" + rsPrinter.Rows[l]["PrinterName"].ToString() + "</option>");
                                     }
                                     result.Append("</select><br />");
                                     result.Append("</td>");

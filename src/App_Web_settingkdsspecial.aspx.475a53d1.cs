@@ -104,7 +104,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
 
                     if (Session["productGroupID"].ToString() != "")
                     {
-                        if (groupId[0].ToString() == "-1")
+                        if (groupId[0] == "-1")
                         {
                             for (int i = 0; i < chkListGroup.Items.Count; i++)
                             {
@@ -128,7 +128,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
 
                     if (Session["productDeptID"].ToString() != "")
                     {
-                        if (deptId[0].ToString() == "-1")
+                        if (deptId[0] == "-1")
                         {
                             for (int i = 0; i < chkListCategory.Items.Count; i++)
                             {
@@ -152,7 +152,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
 
                     if (Session["productID"].ToString() != "")
                     {
-                        if (productId[0].ToString() == "-1")
+                        if (productId[0] == "-1")
                         {
                             for (int i = 0; i < chkListProduct.Items.Count; i++)
                             {
@@ -513,7 +513,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         int page = 1;
 
         shopId = ddListShop.SelectedValue;
-        Session["shopID"] = shopId.ToString();
+        Session["shopID"] = shopId;
 
         int count = 0;
 
@@ -529,7 +529,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 groupId += "'" + chkListGroup.Items[i].Value + "'";
             }
         }
-        Session["productGroupID"] = groupId.ToString();
+        Session["productGroupID"] = groupId;
 
         count = 0;
 
@@ -545,7 +545,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 deptId += "'" + chkListCategory.Items[i].Value + "'";
             }
         }
-        Session["productDeptID"] = deptId.ToString();
+        Session["productDeptID"] = deptId;
 
         count = 0;
 
@@ -561,7 +561,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                 productId += "'" + chkListProduct.Items[i].Value + "'";
             }
         }
-        Session["productID"] = productId.ToString();
+        Session["productID"] = productId;
 
         DataTable dtRsProductLevel = new DataTable();
         DataTable dtRsProductGroup = new DataTable();

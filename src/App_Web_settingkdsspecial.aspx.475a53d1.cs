@@ -1216,7 +1216,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         result.Append("<table>");
         if (lang == 2)
         {
-            result.Append("<tr class='smallTdHeader' style='min-width: 800px; color: White; background-color: #507093;font-weight: bold; height: 40px;'>");
+            result.Append("<tr class='smallTdHeader' style='min-width: 800px; color: White; background-color: " + columnHeaderColor + ";font-weight: bold; height: 40px;'>");
             result.Append("<th align='center' style='min-width: 60px;'>#</th>");
             result.Append("<th align='center' style='min-width: 120px;'>รหัส</th>");
             result.Append("<th align='center' style='min-width: 180px;'>ชื่อสินค้า</th>");
@@ -1232,7 +1232,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         }
         else
         {
-            result.Append("<tr class='smallTdHeader' style='min-width: 800px; color: White; background-color: #507093;font-weight: bold; height: 40px;'>");
+            result.Append("<tr class='smallTdHeader' style='min-width: 800px; color: White; background-color: " + columnHeaderColor + ";font-weight: bold; height: 40px;'>");
             result.Append("<th align='center' style='min-width: 60px;'>#</th>");
             result.Append("<th align='center' style='min-width: 120px;'>Code</th>");
             result.Append("<th align='center' style='min-width: 180px;'>Product Name</th>");

@@ -991,11 +991,6 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
             for (int i = 0; i < ListShopID.Length; i++)
             {
                 String[] strlist = splitSqlNumbers(ListShopID[i], '_');
-                if (i == 0)
-                {
-                    shopId = strlist[0];
-                }
-
                 if (i != 0)
                 {
                     listProduct += ",";

@@ -924,7 +924,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         try
         {
             StringBuilder sql = new StringBuilder();
-            string shopId = "";
+            string rowId = "";
             string listProduct = "";
             string delayMinutes = "";
             string warningTime = "";
@@ -947,7 +947,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
             int count = 0;
             bool duplicate = false;
 
-            shopId = Request.Form["hdRowID"].ToString();
+            rowId = Request.Form["hdRowID"].ToString();
             delayMinutes = Request.Form["txtDelay"].ToString();
             warningTime = Request.Form["txtWarning"].ToString();
             criticalTime = Request.Form["txtCritical"].ToString();
@@ -966,7 +966,7 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
             printer4 = Request.Form["printer_4"].ToString();
             printerSummary = Request.Form["printer_summary"].ToString();
 
-            string[] ListShopID = shopId.Split(',');
+            string[] ListRowID = rowId.Split(',');
             string[] ListDelay = splitSqlNumbers(delayMinutes, ',');
             string[] ListWarning = splitSqlNumbers(warningTime, ',');
             string[] ListCritical = splitSqlNumbers(criticalTime, ',');
@@ -988,9 +988,9 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
             string[] ListSummaryPrinter = splitSqlNumbers(printerSummary, ',');
 
             listProduct = "";
-            for (int i = 0; i < ListShopID.Length; i++)
+            for (int i = 0; i < ListRowID.Length; i++)
             {
-                String[] strlist = splitSqlNumbers(ListShopID[i], '_');
+                String[] strlist = splitSqlNumbers(ListRowID[i], '_');
                 if (i != 0)
                 {
                     listProduct += ",";
@@ -1000,11 +1000,11 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
 
             sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND (ProductLevelID,ProductID) IN(" + listProduct + ");");
 
-            for (int i = 0; i < ListShopID.Length; i++)
+            for (int i = 0; i < ListRowID.Length; i++)
             {
                 count = 0;
 
-                String[] strlist = splitSqlNumbers(ListShopID[i], '_');
+                String[] strlist = splitSqlNumbers(ListRowID[i], '_');
                 string[] rowStep = { ListStep1[i], ListStep2[i], ListStep3[i], ListStep4[i] };
                 string[] rowKDS = { ListKDS1[i], ListKDS2[i], ListKDS3[i], ListKDS4[i] };
 

@@ -183,16 +183,13 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
                     DataTable dtRs = new DataTable();
                     string shopName = "";
 
+                    dtRsProductLevel = getProductLevelData(shopId);
                     if (shopId != "-1")
                     {
-                        dtRsProductLevel = getProductLevelData(shopId);
-
                         shopName = dtRsProductLevel.Rows[0]["ProductLevelName"].ToString();
                     }
                     else
                     {
-                        dtRsProductLevel = getProductLevelData(shopId);
-
                         if (lang == 2)
                         {
                             shopName = "ทุกร้านค้า";
@@ -571,16 +568,13 @@ public class Preferences_settingKDSSpecial : System.Web.UI.Page
         DataTable dtRsPrinter = new DataTable();
         DataTable dtRs = new DataTable();
         string shopName = "";
+        dtRsProductLevel = getProductLevelData(shopId);
         if (shopId != "-1")
         {
-            dtRsProductLevel = getProductLevelData(shopId);
-
             shopName = dtRsProductLevel.Rows[0]["ProductLevelName"].ToString();
         }
         else
         {
-            dtRsProductLevel = getProductLevelData(shopId);
-
             if (lang == 2)
             {
                 shopName = "ทุกร้านค้า";
